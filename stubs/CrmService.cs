@@ -1,6 +1,7 @@
 // Stand-in for the CRM 4.0 web service proxy (Microsoft.Crm.Sdk.Proxy.CrmService) and the CRM server behind it.
 // The framework's SoapHttpClientProtocol gives Url, Credentials and the connection settings; no request leaves
 // the machine: each organization is kept in one XML file named after it in the working directory.
+using System;
 using System.Web.Services;
 using System.Web.Services.Protocols;
 using Microsoft.Crm.Sdk;
@@ -18,6 +19,19 @@ namespace Microsoft.Crm.Sdk.Proxy
             Response response = request.Run(organization);
             organization.Save();
             return response;
+        }
+
+        public Guid Create(BusinessEntity entity)
+        {
+            Organization organization = new Organization(this);
+            Guid id = organization.Store(entity);
+            organization.Save();
+            return id;
+        }
+
+        public BusinessEntityCollection RetrieveMultiple(QueryExpression query)
+        {
+            throw Organization.Fault("RetrieveMultiple is not handled by the stand-in");
         }
     }
 

@@ -1,9 +1,16 @@
-// Stand-in for the CRM server's organization database: one XML file a organization, named after it in the
-// working directory, loaded for each call and saved after it.
+// Stand-in for the CRM server's organization database: one XML file an organization, named after it in the
+// working directory, loaded for each call and saved after it. A new organization is made as CRM makes one:
+// a root business unit named after it, a "System Administrator" role in that unit, and the caller as its
+// first system user. Each record is stored as its proxy class serializes, with its id in an id attribute.
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Net;
+using System.Reflection;
 using System.Web.Services.Protocols;
 using System.Xml;
+using System.Xml.Serialization;
 using Microsoft.Crm.Sdk.Discovery.Proxy;
 
 namespace Microsoft.Crm.Sdk.Proxy
@@ -11,6 +18,7 @@ namespace Microsoft.Crm.Sdk.Proxy
     internal class Organization
     {
         internal readonly XmlDocument Xml = new XmlDocument();
+        internal readonly string Caller;
         private readonly string m_fileName;
 
         internal Organization(CrmService service)
@@ -21,15 +29,66 @@ namespace Microsoft.Crm.Sdk.Proxy
             {
                 throw Fault("The CRM ticket was not issued for organization " + token.OrganizationName);
             }
+            NetworkCredential credential = service.Credentials as NetworkCredential;
+            Caller = token.AuthenticationType == 1 ? holder[1] : credential == null ? null : credential.Domain + "\\" + credential.UserName;
             m_fileName = Path.Combine(Environment.CurrentDirectory, token.OrganizationName + ".xml");
             if (File.Exists(m_fileName))
             {
                 Xml.Load(m_fileName);
+                return;
             }
-            else
+            XmlElement root = (XmlElement)Xml.AppendChild(Xml.CreateElement("organization"));
+            root.SetAttribute("name", token.OrganizationName);
+            root.SetAttribute("id", Guid.NewGuid().ToString());
+            Lookup unit = new Lookup { type = "businessunit", Value = Store(new businessunit { name = token.OrganizationName }) };
+            Store(new role { name = "System Administrator", businessunitid = unit });
+            Store(new systemuser { domainname = Caller, businessunitid = unit, organizationid = new Lookup { type = "organization", Value = Id } });
+        }
+
+        internal Guid Id
+        {
+            get { return new Guid(Xml.DocumentElement.GetAttribute("id")); }
+        }
+
+        // stores a new record under a new id, refusing a lookup to a record that doesn't exist
+        internal Guid Store(BusinessEntity entity)
+        {
+            FieldInfo[] fields = entity.GetType().GetFields();
+            foreach (FieldInfo field in fields)
             {
-                Xml.AppendChild(Xml.CreateElement("organization")).Attributes.Append(Xml.CreateAttribute("name")).Value = token.OrganizationName;
+                Lookup lookup = field.GetValue(entity) as Lookup;
+                if (lookup != null && Find(lookup.Value) == null)
+                {
+                    throw Fault(String.Format("{0}: no record has the id {1}", field.Name, lookup.Value));
+                }
             }
+            Guid id = Guid.NewGuid();
+            fields.First(field => field.FieldType == typeof(Key)).SetValue(entity, new Key(id));
+            Append(Xml.DocumentElement, entity, entity.GetType().Name).SetAttribute("id", id.ToString());
+            return id;
+        }
+
+        // appends a value as its class serializes, in an element of that name
+        internal static XmlElement Append(XmlNode parent, object value, string name)
+        {
+            XmlSerializer serializer = new XmlSerializer(value.GetType(), new XmlRootAttribute(name));
+            StringWriter text = new StringWriter();
+            serializer.Serialize(text, value, new XmlSerializerNamespaces(new XmlQualifiedName[] { XmlQualifiedName.Empty }));
+            XmlDocument serialized = new XmlDocument();
+            serialized.LoadXml(text.ToString());
+            return (XmlElement)parent.AppendChild(parent.OwnerDocument.ImportNode(serialized.DocumentElement, true));
+        }
+
+        internal XmlElement Find(Guid id)
+        {
+            return (XmlElement)Xml.SelectSingleNode("//*[@id='" + id + "']");
+        }
+
+        // the stored records of an entity whose fields equal every condition's value
+        internal List<XmlElement> Select(string entityName, IDictionary<string, string> conditions)
+        {
+            return Xml.DocumentElement.SelectNodes(entityName).Cast<XmlElement>().Where(record => conditions.All(condition =>
+                record[condition.Key] != null && String.Equals(record[condition.Key].InnerText, condition.Value, StringComparison.OrdinalIgnoreCase))).ToList();
         }
 
         internal void Save()

@@ -24,7 +24,7 @@ namespace dbPopulator
 			m_entityXml.LoadXml(m_entityXmlString);
 			campaignitem m_campaignitem = new campaignitem();
 			m_type = m_campaignitem.GetType();
-			m_entityType = EntityName.campaign.ToString();
+			m_entityType = EntityName.campaignitem.ToString();
 		}
 
 		/// <summary>
