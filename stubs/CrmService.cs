@@ -15,23 +15,26 @@ namespace Microsoft.Crm.Sdk.Proxy
 
         public Response Execute(Request request)
         {
-            Organization organization = new Organization(this);
-            Response response = request.Run(organization);
-            organization.Save();
-            return response;
+            return Call(request.Run);
         }
 
         public Guid Create(BusinessEntity entity)
         {
-            Organization organization = new Organization(this);
-            Guid id = organization.Store(entity);
-            organization.Save();
-            return id;
+            return Call(organization => organization.Store(entity));
         }
 
         public BusinessEntityCollection RetrieveMultiple(QueryExpression query)
         {
-            throw Organization.Fault("RetrieveMultiple is not handled by the stand-in");
+            return Call(query.Run);
+        }
+
+        // runs a call on the organization's stored state and saves it
+        private T Call<T>(Func<Organization, T> run)
+        {
+            Organization organization = new Organization(this);
+            T result = run(organization);
+            organization.Save();
+            return result;
         }
     }
 

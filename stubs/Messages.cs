@@ -4,6 +4,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
+using System.Xml.Serialization;
+using Microsoft.Crm.BusinessEntities;
 
 namespace Microsoft.Crm.Sdk.Proxy
 {
@@ -39,7 +41,27 @@ namespace Microsoft.Crm.Sdk.Proxy
 
         internal override Response Run(Organization organization)
         {
-            throw Organization.Fault("SetStateAppointment is not handled by the stand-in");
+            Organization.SetField(organization.Record("appointment", EntityId), "statecode", AppointmentState.ToString());
+            return new SetStateAppointmentResponse();
+        }
+    }
+
+    public class SetStateAppointmentResponse : Response
+    {
+    }
+
+    internal static class CampaignItems
+    {
+        // stores an item of a campaign or a campaign activity that exists, once
+        internal static Guid Add(Organization organization, BusinessEntity item, string listName, Guid listId, string itemField, Guid itemId)
+        {
+            organization.Record(listName, listId);
+            Dictionary<string, string> fields = new Dictionary<string, string> { { listName + "id", listId.ToString() }, { itemField, itemId.ToString() } };
+            if (organization.Select(item.GetType().Name, fields).Count > 0)
+            {
+                throw Organization.Fault(String.Format("{0} {1} is already in {2} {3}", item.GetType().Name, itemId, listName, listId));
+            }
+            return organization.Insert(item);
         }
     }
 
@@ -50,7 +72,8 @@ namespace Microsoft.Crm.Sdk.Proxy
 
         internal override Response Run(Organization organization)
         {
-            throw Organization.Fault("AddItemCampaign is not handled by the stand-in");
+            campaignitem item = new campaignitem { campaignid = CrmTypes.CreateLookup("campaign", CampaignId), entityid = CrmTypes.CreateLookup(EntityName.ToString(), EntityId) };
+            return new AddItemCampaignResponse { CampaignItemId = CampaignItems.Add(organization, item, "campaign", CampaignId, "entityid", EntityId) };
         }
     }
 
@@ -66,7 +89,8 @@ namespace Microsoft.Crm.Sdk.Proxy
 
         internal override Response Run(Organization organization)
         {
-            throw Organization.Fault("AddItemCampaignActivity is not handled by the stand-in");
+            campaignactivityitem item = new campaignactivityitem { campaignactivityid = CrmTypes.CreateLookup("campaignactivity", CampaignActivityId), itemid = CrmTypes.CreateLookup(EntityName.ToString(), ItemId) };
+            return new AddItemCampaignActivityResponse { CampaignActivityItemId = CampaignItems.Add(organization, item, "campaignactivity", CampaignActivityId, "itemid", ItemId) };
         }
     }
 
@@ -82,8 +106,13 @@ namespace Microsoft.Crm.Sdk.Proxy
 
         internal override Response Run(Organization organization)
         {
-            throw Organization.Fault("UpdateUserSettingsSystemUser is not handled by the stand-in");
+            Organization.SetField(organization.Record("systemuser", UserId), "usersettings", Settings);
+            return new UpdateUserSettingsSystemUserResponse();
         }
+    }
+
+    public class UpdateUserSettingsSystemUserResponse : Response
+    {
     }
 
     public class AssignUserRolesRoleRequest : Request
@@ -93,8 +122,18 @@ namespace Microsoft.Crm.Sdk.Proxy
 
         internal override Response Run(Organization organization)
         {
-            throw Organization.Fault("AssignUserRolesRole is not handled by the stand-in");
+            XmlElement user = organization.Record("systemuser", UserId);
+            foreach (Guid roleId in RoleIds)
+            {
+                organization.Record("role", roleId);
+                Organization.Append(user, new Key(roleId), "roleid");
+            }
+            return new AssignUserRolesRoleResponse();
         }
+    }
+
+    public class AssignUserRolesRoleResponse : Response
+    {
     }
 
     public class Property
@@ -120,8 +159,22 @@ namespace Microsoft.Crm.Sdk.Proxy
 
         internal override Response Run(Organization organization)
         {
-            throw Organization.Fault("Update is not handled by the stand-in");
+            // the key property names the record; the others may be fields that the proxy class doesn't have
+            Property key = Target.Entity.Properties.First(property => property != null && property.Value is Key);
+            XmlElement record = organization.Record(Target.Entity.Name, ((Key)key.Value).Value);
+            foreach (Property property in Target.Entity.Properties)
+            {
+                if (property != null && property != key)
+                {
+                    Organization.SetField(record, property.Name, property.Value);
+                }
+            }
+            return new UpdateResponse();
         }
+    }
+
+    public class UpdateResponse : Response
+    {
     }
 
     public enum ConditionOperator
@@ -151,6 +204,14 @@ namespace Microsoft.Crm.Sdk.Proxy
         public string EntityName;
         public ColumnSet ColumnSet;
         public FilterExpression Criteria;
+
+        // the stored records of the entity whose fields equal every condition's value
+        internal BusinessEntityCollection Run(Organization organization)
+        {
+            XmlSerializer serializer = new XmlSerializer(typeof(BusinessEntity).Assembly.GetType(typeof(BusinessEntity).Namespace + "." + EntityName), new XmlRootAttribute(EntityName));
+            Dictionary<string, string> conditions = Criteria.Conditions.ToDictionary(condition => condition.AttributeName, condition => Convert.ToString(condition.Values[0]));
+            return new BusinessEntityCollection { BusinessEntities = organization.Select(EntityName, conditions).Select(record => (BusinessEntity)serializer.Deserialize(new XmlNodeReader(record))).ToArray() };
+        }
     }
 
     public class BusinessEntityCollection

@@ -50,11 +50,11 @@ namespace Microsoft.Crm.Sdk.Proxy
             get { return new Guid(Xml.DocumentElement.GetAttribute("id")); }
         }
 
-        // stores a new record under a new id, refusing a lookup to a record that doesn't exist
+        // stores a new record under a new id, refusing a lookup to a record that doesn't exist; a new business
+        // unit gets copies of its parent unit's roles (the root unit's when it names no parent)
         internal Guid Store(BusinessEntity entity)
         {
-            FieldInfo[] fields = entity.GetType().GetFields();
-            foreach (FieldInfo field in fields)
+            foreach (FieldInfo field in entity.GetType().GetFields())
             {
                 Lookup lookup = field.GetValue(entity) as Lookup;
                 if (lookup != null && Find(lookup.Value) == null)
@@ -62,10 +62,48 @@ namespace Microsoft.Crm.Sdk.Proxy
                     throw Fault(String.Format("{0}: no record has the id {1}", field.Name, lookup.Value));
                 }
             }
+            Guid id = Insert(entity);
+            businessunit unit = entity as businessunit;
+            if (unit != null)
+            {
+                string parentId = unit.parentbusinessunitid != null ? unit.parentbusinessunitid.Value.ToString() : ((XmlElement)Xml.DocumentElement.SelectSingleNode("businessunit")).GetAttribute("id");
+                foreach (XmlElement parentRole in Select("role", new Dictionary<string, string> { { "businessunitid", parentId } }))
+                {
+                    Store(new role { name = parentRole["name"].InnerText, businessunitid = new Lookup { type = "businessunit", Value = id } });
+                }
+            }
+            return id;
+        }
+
+        // stores a record under a new id as it is
+        internal Guid Insert(BusinessEntity entity)
+        {
             Guid id = Guid.NewGuid();
-            fields.First(field => field.FieldType == typeof(Key)).SetValue(entity, new Key(id));
+            entity.GetType().GetFields().First(field => field.FieldType == typeof(Key)).SetValue(entity, new Key(id));
             Append(Xml.DocumentElement, entity, entity.GetType().Name).SetAttribute("id", id.ToString());
             return id;
+        }
+
+        // the stored record of that entity and id; refused when there is none
+        internal XmlElement Record(string entityName, Guid id)
+        {
+            XmlElement record = Find(id);
+            if (record == null || record.Name != entityName)
+            {
+                throw Fault(String.Format("{0} with id {1} does not exist", entityName, id));
+            }
+            return record;
+        }
+
+        // sets a field of a stored record to a value, as its class serializes
+        internal static void SetField(XmlElement record, string name, object value)
+        {
+            XmlNode old = record[name];
+            XmlElement field = Append(record, value, name);
+            if (old != null)
+            {
+                record.ReplaceChild(field, old);
+            }
         }
 
         // appends a value as its class serializes, in an element of that name

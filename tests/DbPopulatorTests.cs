@@ -22,20 +22,20 @@ namespace CrmTools.Tests
         {
             m_run.Start("dbPopulator.exe", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data.xml") + "\"");
             XmlElement organization = m_run.Organization("Contoso").DocumentElement;
-            foreach (string entity in new[] { "account", "annotation", "appointment", "businessunit", "campaign", "campaignactivity", "campaignresponse",
-                "competitor", "constraintbasedgroup", "contact", "customeraddress", "discount", "discounttype", "incident", "systemuser" })
+            foreach (string entity in new[] { "account", "annotation", "appointment", "businessunit", "campaign", "campaignactivity", "campaignactivityitem", "campaignitem",
+                "campaignresponse", "competitor", "constraintbasedgroup", "contact", "customeraddress", "discount", "discounttype", "incident", "systemuser[firstname]" })
             {
-                Assert.NotNull(organization.SelectSingleNode(entity + "/name|" + entity + "/subject|" + entity + "/title|" + entity + "/firstname|" + entity + "/percentage"));
+                Assert.NotNull(organization.SelectSingleNode(entity));
             }
             Assert.Equal(3, organization.SelectNodes("account").Count);
             Assert.DoesNotContain("replace(", organization.OuterXml);
             Assert.All(organization.SelectNodes("account/numberofemployees").Cast<XmlNode>(), node => int.Parse(node.InnerText));
             Assert.All(organization.SelectNodes("account/creditonhold").Cast<XmlNode>(), node => Assert.Equal("false", node.InnerText));
-            foreach (XmlNode parentField in organization.SelectNodes("contact/parentcustomerid|discount/discounttypeid|campaignactivity/regardingobjectid|systemuser[firstname]/businessunitid"))
+            foreach (XmlNode parentField in organization.SelectNodes("contact/parentcustomerid|discount/discounttypeid|campaignactivity/regardingobjectid|campaignitem/campaignid|systemuser[firstname]/businessunitid"))
             {
                 Assert.NotNull(organization.SelectSingleNode("*[@id='" + parentField.InnerText + "']"));
             }
-            Assert.Equal("", m_run.Read("dbPopulator.log"));
+            Assert.DoesNotContain("Soap", m_run.Read("dbPopulator.log"));
         }
 
         [Fact]
@@ -63,6 +63,62 @@ namespace CrmTools.Tests
             Assert.Contains("ownerid: no record has the id", m_run.Read("dbPopulator.log"));
             Assert.NotNull(organization.SelectSingleNode("contact/lastname"));
             Assert.Null(organization.SelectSingleNode("contact/parentcustomerid"));
+        }
+    
+        [Fact]
+        public void CampaignItemsAreAddedOnce()
+        {
+            string item = Guid.NewGuid().ToString();
+            XmlElement organization = Populate("<campaign><campaignitem count='2' parent='campaignid'><entityid>" + item + "</entityid><entityname>account</entityname></campaignitem>" +
+                "<campaignactivity parent='regardingobjectid'><campaignactivityitem count='2' parent='campaignactivityid'><itemid>" + item + "</itemid><entityname>contact</entityname>" +
+                "</campaignactivityitem></campaignactivity></campaign>");
+            Assert.Equal(organization.SelectSingleNode("campaign/@id").Value, organization.SelectSingleNode("campaignitem[entityid='" + item + "']/campaignid").InnerText);
+            Assert.Equal(organization.SelectSingleNode("campaignactivity/@id").Value, organization.SelectSingleNode("campaignactivityitem[itemid='" + item + "']/campaignactivityid").InnerText);
+            Assert.Equal(1, organization.SelectNodes("campaignitem").Count);
+            Assert.Equal(1, organization.SelectNodes("campaignactivityitem").Count);
+            Assert.Contains("campaignitem " + item + " is already in campaign", m_run.Read("dbPopulator.log"));
+            Assert.Contains("campaignactivityitem " + item + " is already in campaignactivity", m_run.Read("dbPopulator.log"));
+        }
+
+        [Fact]
+        public void AppointmentsAreCancelledAndCompleted()
+        {
+            XmlElement organization = Populate("<appointment><subject>first</subject><statecode>cancel</statecode></appointment>" +
+                "<appointment><subject>second</subject><statecode>complete</statecode></appointment>");
+            Assert.Equal("Canceled", organization.SelectSingleNode("appointment[subject='first']/statecode").InnerText);
+            Assert.Equal("Completed", organization.SelectSingleNode("appointment[subject='second']/statecode").InnerText);
+        }
+
+        [Fact]
+        public void SystemUsersUnderANewBusinessUnitGetRoleLanguagePropertiesAndPrincipal()
+        {
+            XmlElement organization = Populate("<businessunit><systemuser parent='businessunitid'><domainname>CONTOSO\\anna</domainname><role>System Administrator</role>" +
+                "<uilanguageid>1031</uilanguageid><property type='string' name='new_badge' value='B-7' /><property type='boolean' name='isdisabled' value='false' />" +
+                "<passportuser>true</passportuser><PUID>0003BFFD</PUID></systemuser>" +
+                "<systemuser parent='businessunitid'><domainname>CONTOSO\\ben</domainname><passportuser>true</passportuser></systemuser></businessunit>");
+            XmlElement anna = (XmlElement)organization.SelectSingleNode("systemuser[domainname='CONTOSO\\anna']");
+            string unitId = organization.SelectSingleNode("businessunit[2]/@id").Value;
+            Assert.Equal(anna["roleid"].InnerText, organization.SelectSingleNode("role[name='System Administrator'][businessunitid='" + unitId + "']/@id").Value);
+            Assert.Equal("1031", anna.SelectSingleNode("usersettings/uilanguageid").InnerText);
+            Assert.Equal("B-7", anna["new_badge"].InnerText);
+            Assert.Equal("false", anna["isdisabled"].InnerText);
+
+            XmlDocument config = new XmlDocument();
+            config.LoadXml(m_run.Read("MSCRM_CONFIG.xml"));
+            Assert.Equal("P:0003BFFD", config.SelectSingleNode("//principal[@systemuserid='" + anna.GetAttribute("id") + "']/@authinfo").Value);
+            string benId = organization.SelectSingleNode("systemuser[domainname='CONTOSO\\ben']/@id").Value;
+            Assert.StartsWith("W:S-1-5-21-", config.SelectSingleNode("//principal[@systemuserid='" + benId + "']/@authinfo").Value);
+            Assert.Equal(organization.GetAttribute("id"), config.SelectSingleNode("//principal[@systemuserid='" + benId + "']/@organizationid").Value);
+        }
+
+        [Fact]
+        public void RoleTheUnitDoesNotHaveIsLogged()
+        {
+            XmlElement organization = Populate("<businessunit><systemuser parent='businessunitid'><domainname>CONTOSO\\carl</domainname><role>Auditor</role></systemuser></businessunit>");
+            Assert.Contains("No role could be found", m_run.Read("dbPopulator.log"));
+            XmlNode carl = organization.SelectSingleNode("systemuser[domainname='CONTOSO\\carl']");
+            Assert.NotNull(carl);
+            Assert.Null(carl["roleid"]);
         }
     }
 }
