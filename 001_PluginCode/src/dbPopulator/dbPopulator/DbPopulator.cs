@@ -114,23 +114,26 @@ namespace dbPopulator
 				FileWriter.Instance.WriteToFile(String.Format("No template for entity {0}, skipping it", entityNode.Name));
 				return;
 			}
+			// the template with the element's fields and the parent's id, the same for each record
+			XmlDocument entityXml = (XmlDocument)template.m_entityXml.Clone();
+			foreach (XmlElement fieldNode in entityNode.SelectNodes("*"))
+			{
+				if (!m_templates.ContainsKey(fieldNode.Name))
+				{
+					SetField(entityXml, fieldNode);
+				}
+			}
+			if (entityNode.HasAttribute("parent"))
+			{
+				XmlElement parentField = m_data.CreateElement(entityNode.GetAttribute("parent"));
+				parentField.InnerText = parentId ?? "";
+				SetField(entityXml, parentField);
+			}
+
 			int count = entityNode.HasAttribute("count") ? Int32.Parse(entityNode.GetAttribute("count")) : 1;
 			for (int i = 0; i < count; i++)
 			{
-				XmlDocument instanceXML = (XmlDocument)template.m_entityXml.Clone();
-				foreach (XmlElement fieldNode in entityNode.SelectNodes("*"))
-				{
-					if (!m_templates.ContainsKey(fieldNode.Name))
-					{
-						SetField(instanceXML, fieldNode);
-					}
-				}
-				if (entityNode.HasAttribute("parent"))
-				{
-					XmlElement parentField = m_data.CreateElement(entityNode.GetAttribute("parent"));
-					parentField.InnerText = parentId ?? "";
-					SetField(instanceXML, parentField);
-				}
+				XmlDocument instanceXML = (XmlDocument)entityXml.Clone();
 				FillReplacements(instanceXML);
 
 				string entityId = template.CreateEntity(instanceXML, m_crmService, template.GetBusinessEntity(), this);
