@@ -59,7 +59,7 @@ namespace Microsoft.Crm.Sdk.Proxy
             Dictionary<string, string> fields = new Dictionary<string, string> { { listName + "id", listId.ToString() }, { itemField, itemId.ToString() } };
             if (organization.Select(item.GetType().Name, fields).Count > 0)
             {
-                throw Organization.Fault(String.Format("{0} {1} is already in {2} {3}", item.GetType().Name, itemId, listName, listId));
+                throw Organization.Fault(String.Format("{0} {1:B} is already in {2} {3:B}", item.GetType().Name, itemId, listName, listId));
             }
             return organization.Insert(item);
         }

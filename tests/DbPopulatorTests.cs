@@ -71,13 +71,16 @@ namespace CrmTools.Tests
             string item = Guid.NewGuid().ToString();
             XmlElement organization = Populate("<campaign><campaignitem count='2' parent='campaignid'><entityid>" + item + "</entityid><entityname>account</entityname></campaignitem>" +
                 "<campaignactivity parent='regardingobjectid'><campaignactivityitem count='2' parent='campaignactivityid'><itemid>" + item + "</itemid><entityname>contact</entityname>" +
-                "</campaignactivityitem></campaignactivity></campaign>");
+                "</campaignactivityitem></campaignactivity></campaign>" +
+                "<campaign><ownerid>" + item + "</ownerid><campaignitem parent='campaignid'><entityid>" + item + "</entityid><entityname>account</entityname></campaignitem></campaign>" +
+                "<campaignactivity><ownerid>" + item + "</ownerid><campaignactivityitem parent='campaignactivityid'><itemid>" + item + "</itemid><entityname>contact</entityname></campaignactivityitem></campaignactivity>");
             Assert.Equal(organization.SelectSingleNode("campaign/@id").Value, organization.SelectSingleNode("campaignitem[entityid='" + item + "']/campaignid").InnerText);
             Assert.Equal(organization.SelectSingleNode("campaignactivity/@id").Value, organization.SelectSingleNode("campaignactivityitem[itemid='" + item + "']/campaignactivityid").InnerText);
             Assert.Equal(1, organization.SelectNodes("campaignitem").Count);
             Assert.Equal(1, organization.SelectNodes("campaignactivityitem").Count);
-            Assert.Contains("campaignitem " + item + " is already in campaign", m_run.Read("dbPopulator.log"));
-            Assert.Contains("campaignactivityitem " + item + " is already in campaignactivity", m_run.Read("dbPopulator.log"));
+            Assert.Contains("campaignitem {" + item + "} is already in campaign {", m_run.Read("dbPopulator.log"));
+            Assert.Contains("campaignactivityitem {" + item + "} is already in campaignactivity {", m_run.Read("dbPopulator.log"));
+            Assert.Contains("Unable to create crm entity", m_run.Read("dbPopulator.log"));
         }
 
         [Fact]

@@ -67,14 +67,13 @@ namespace dbPopulator
 				}
 			} // ends looping through parameter nodes
 				
-			AddItemCampaignActivityRequest ensureCreated = new AddItemCampaignActivityRequest();
-			ensureCreated.CampaignActivityId = ((campaignactivityitem)m_entity).campaignactivityid.Value;
-			XmlNode entityNameNode = instanceXML.DocumentElement.SelectSingleNode("entityname");
-			ensureCreated.EntityName = (EntityName) Enum.Parse( typeof(EntityName), entityNameNode.InnerText, true);
-			ensureCreated.ItemId = ((campaignactivityitem)m_entity).itemid.Value;
-
 			try
 			{
+				AddItemCampaignActivityRequest ensureCreated = new AddItemCampaignActivityRequest();
+				ensureCreated.CampaignActivityId = ((campaignactivityitem)m_entity).campaignactivityid.Value;
+				XmlNode entityNameNode = instanceXML.DocumentElement.SelectSingleNode("entityname");
+				ensureCreated.EntityName = (EntityName) Enum.Parse( typeof(EntityName), entityNameNode.InnerText, true);
+				ensureCreated.ItemId = ((campaignactivityitem)m_entity).itemid.Value;
 					
 				// Execute the request.
 				Response response = webService.Execute( ensureCreated );
@@ -93,7 +92,7 @@ namespace dbPopulator
 			catch (System.Web.Services.Protocols.SoapException e)
 			{
 				string soapError = string.Format("{0}\r\n",e.ToString());
-				soapError += string.Format("Soap Exception Detail:" + e.Detail.InnerXml);
+				soapError += string.Format("Soap Exception Detail:{0}", e.Detail.InnerXml);
 
 				// this may not have been fatal.  It may have been a duplicate campaign item error
 				// continue, but log the exception

@@ -67,14 +67,13 @@ namespace dbPopulator
 				}
 			} // ends looping through parameter nodes
 				
-			AddItemCampaignRequest ensureCreated = new AddItemCampaignRequest();
-			ensureCreated.EntityId = ((campaignitem)m_entity).entityid.Value;
-			ensureCreated.CampaignId = ((campaignitem)m_entity).campaignid.Value;
-			XmlNode entityNameNode = instanceXML.DocumentElement.SelectSingleNode("entityname");
-			ensureCreated.EntityName = (EntityName) Enum.Parse( typeof(EntityName), entityNameNode.InnerText, true);
-
 			try
 			{
+				AddItemCampaignRequest ensureCreated = new AddItemCampaignRequest();
+				ensureCreated.EntityId = ((campaignitem)m_entity).entityid.Value;
+				ensureCreated.CampaignId = ((campaignitem)m_entity).campaignid.Value;
+				XmlNode entityNameNode = instanceXML.DocumentElement.SelectSingleNode("entityname");
+				ensureCreated.EntityName = (EntityName) Enum.Parse( typeof(EntityName), entityNameNode.InnerText, true);
 					
 				// Execute the request.
 				Response response = webService.Execute( ensureCreated );
@@ -93,7 +92,7 @@ namespace dbPopulator
 			catch (System.Web.Services.Protocols.SoapException e)
 			{
 				string soapError = string.Format("{0}\r\n",e.ToString());
-				soapError += string.Format("Soap Exception Detail:" + e.Detail.InnerXml);
+				soapError += string.Format("Soap Exception Detail:{0}", e.Detail.InnerXml);
 
 				// this may not have been fatal.  It may have been a duplicate campaign item error
 				// continue, but log the exception
