@@ -287,10 +287,10 @@ namespace ImportCustomization
             {
                 CrmDiscoveryService disco = CreateDiscoveryService();
                 RetrievePolicyRequest preq = new RetrievePolicyRequest();
-                RetrievePolicyResponse ticketResponse = (RetrievePolicyResponse)disco.Execute(preq);
-                if (ticketResponse.Policy != "")
+                RetrievePolicyResponse policyResponse = (RetrievePolicyResponse)disco.Execute(preq);
+                if (policyResponse.Policy != "")
                 {
-                    return ticketResponse.Policy;
+                    return policyResponse.Policy;
                 }
                 else
                 {
