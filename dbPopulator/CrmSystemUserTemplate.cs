@@ -251,8 +251,7 @@ namespace dbPopulator
                 }
                 else
                 {
-                    String errorMsg = String.Format("No role could be found");
-                    FileWriter.Instance.WriteToFile(errorMsg);
+                    FileWriter.Instance.WriteToFile("No role could be found");
                 }
             }
         }
